@@ -108,4 +108,18 @@ public class ModTests
         Assert.StartsWith("5 dashboard hidden", dashboard("engine=0"));
         Assert.StartsWith("5 dashboard hidden", dashboard("engine=none"));
     }
+
+    [Fact]
+    public void ClockTakesTwelveOffOnlyInTwelveHourCultures()
+    {
+        Assert.Contains("\"18:00\"", dashboard("time=0.75"));
+        CultureInfo.CurrentCulture = new CultureInfo("en-US");
+        Assert.Contains("\"06:00\"", dashboard("time=0.75"));
+    }
+
+    [Fact]
+    public void WithoutACoolantTankTheReadingGoesBackToFuelAfterTheOil()
+    {
+        Assert.Contains("\"f\"", dashboard("coolant=none", "frames=602"));
+    }
 }

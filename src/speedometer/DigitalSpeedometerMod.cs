@@ -304,7 +304,7 @@ namespace speedometer
 
                                 if (timer > 600 & timer < 900)
                                 {
-                                    if (car.coolant.coolant.F != null)
+                                    if (car.coolant.coolant != null)
                                     {
                                         showWater();
                                     }
@@ -341,9 +341,9 @@ namespace speedometer
                                 var valueZ = Mathf.FloorToInt((valueX % 1f) * 60f);
                                 var timeText = Mathf.FloorToInt(valueX);
 
-                                // When the current culture's short time pattern contains "H",
-                                // hours above 12 have 12 taken off.
-                                if (CultureInfo.CurrentCulture.DateTimeFormat.ShortTimePattern.Contains("H") && valueY > 12)
+                                // When the current culture's short time pattern contains "h",
+                                // a 12-hour clock, hours above 12 have 12 taken off.
+                                if (CultureInfo.CurrentCulture.DateTimeFormat.ShortTimePattern.Contains("h") && valueY > 12)
                                 {
                                     valueY -= 12;
                                 }
