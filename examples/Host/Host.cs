@@ -25,7 +25,7 @@ public static class Host
     {
         Dictionary<string, string> given = args.Select(a => a.Split('=')).ToDictionary(a => a[0], a => a[1]);
         string arg(string key, string otherwise) => given.TryGetValue(key, out string value) ? value : otherwise;
-        float number(string key) => float.Parse(arg(key, "0"), CultureInfo.InvariantCulture);
+        float number(string key, string otherwise = "0") => float.Parse(arg(key, otherwise), CultureInfo.InvariantCulture);
         bool on(string key, string otherwise) => arg(key, otherwise) == "1";
         List<GameObject> spawn(string key, string otherwise) => arg(key, otherwise).Split(new[] { ',' }, StringSplitOptions.RemoveEmptyEntries)
             .Select(id => savedatascript.Spawn(itemdatabase.d.gradio02, int.Parse(id))).ToList();
@@ -34,7 +34,7 @@ public static class Host
         mainscript.NewWorld();
         mainscript.M.seed = int.Parse(arg("seed", "1"));
         mainscript.M.load = on("load", "0");
-        mainscript.M.napszak.t = float.Parse(arg("time", "0.5"), CultureInfo.InvariantCulture) * (mainscript.M.napszak.dt + mainscript.M.napszak.nt);
+        mainscript.M.napszak.t = number("time", "0.5") * (mainscript.M.napszak.dt + mainscript.M.napszak.nt);
         List<GameObject> radios = spawn("radios", "1,2,3,4,5,6,7,8");
 
         // The mod loader.
@@ -62,7 +62,7 @@ public static class Host
         car.Engine.ignition = on("engine", "1");
         car.Engine.rpm = number("rpm");
         car.Engine.temp = number("temp");
-        car.Engine.maxOptimalTemp2 = float.Parse(arg("maxtemp", "93"), CultureInfo.InvariantCulture);
+        car.Engine.maxOptimalTemp2 = number("maxtemp", "93");
         car.Tank.F.amount = number("fuel");
         if (car.Engine.T != null)
             car.Engine.T.F.amount = number("oil");
