@@ -91,6 +91,17 @@ public class ModTests
     }
 
     [Fact]
+    public void UpdateFollowsTheCarItSitsIn()
+    {
+        dashboard("gear=3", "temp=10");
+        carscript car = mainscript.M.player.Car;
+        mainscript.M.player.Car = carscript.New(true, true);
+        car.Engine.temp = 0;
+        World.RunFrame();
+        Assert.EndsWith("\"\" \"3\" RGBA(0, 0, 0, 1) RGBA(0, 0, 0, 1)", Host.Describe(radio(5)));
+    }
+
+    [Fact]
     public void UpdateCyclesTheFluidReading()
     {
         Assert.Contains("\"o\" \"2.3\"", dashboard("oil=2.34", "frames=301"));

@@ -100,7 +100,7 @@ namespace speedometer
         public class speedometer : MonoBehaviour
         {
             /// <summary>
-            /// Raw gear number from the player's car, where values of 1 and up are forward gears, 0
+            /// Raw gear number from the radio's car, where values of 1 and up are forward gears, 0
             /// is neutral and negatives are reverse.
             /// </summary>
             public int rawgear = 0;
@@ -253,7 +253,7 @@ namespace speedometer
 
                     // Clears the car once the radio's root no longer matches it, for example after
                     // the radio has been taken out.
-                    if (this.transform.root != car.transform.root)
+                    if (car != null && this.transform.root != car.transform.root)
                     {
                         car = null;
                     }
@@ -357,9 +357,8 @@ namespace speedometer
 
                             try
                             {
-                                // The gear is read from the player's current car, not from the car
-                                // found above.
-                                rawgear = mainscript.M.player.Car.gear;
+                                // The gear is read from the car found above.
+                                rawgear = car.gear;
                                 gear = ((rawgear >= 1) ? rawgear.ToString() : ((rawgear == 0) ? "N" : "R")).ToString();
                                 ((TMP_Text)sp_model.transform.GetChild(5).GetChild(7).GetComponent<TextMeshProUGUI>()).text = gear;
                             }
@@ -373,6 +372,7 @@ namespace speedometer
                             string tempS = "";
                             // With maxOptimalTemp2 of 93 each chunk is 3, and a temperature of 10
                             // passes 3, 6 and 9. That sets cellDisplayed to 3 and draws "|||".
+                            cellDisplayed = 0;
                             for (int i = 1; i * chunk < temp; i++)
                             {
                                 cellDisplayed = i;
