@@ -207,22 +207,22 @@ namespace speedometer
             {
                 // Rounds the amount to one decimal place, so 12.46 shows as 12.5.
                 decimal nFuel = Math.Round((decimal)this.car.Tank.F.GetAmount(), 1);
-                ((TMP_Text)sp_model.transform.GetChild(5).GetChild(2).GetComponent<TextMeshProUGUI>()).text = "f";
-                ((TMP_Text)sp_model.transform.GetChild(5).GetChild(3).GetComponent<TextMeshProUGUI>()).text = nFuel.ToString();
+                sp_model.transform.GetChild(5).GetChild(2).GetComponent<TextMeshProUGUI>().text = "f";
+                sp_model.transform.GetChild(5).GetChild(3).GetComponent<TextMeshProUGUI>().text = nFuel.ToString();
             }
 
             public void showOil()
             {
                 decimal nOil = Math.Round((decimal)car.Engine.T.F.GetAmount(), 1);
-                ((TMP_Text)sp_model.transform.GetChild(5).GetChild(2).GetComponent<TextMeshProUGUI>()).text = "o";
-                ((TMP_Text)sp_model.transform.GetChild(5).GetChild(3).GetComponent<TextMeshProUGUI>()).text = nOil.ToString();
+                sp_model.transform.GetChild(5).GetChild(2).GetComponent<TextMeshProUGUI>().text = "o";
+                sp_model.transform.GetChild(5).GetChild(3).GetComponent<TextMeshProUGUI>().text = nOil.ToString();
             }
 
             public void showWater()
             {
                 decimal nCoolant = Math.Round((decimal)car.coolant.coolant.F.GetAmount(), 1);
-                ((TMP_Text)sp_model.transform.GetChild(5).GetChild(2).GetComponent<TextMeshProUGUI>()).text = "w";
-                ((TMP_Text)sp_model.transform.GetChild(5).GetChild(3).GetComponent<TextMeshProUGUI>()).text = nCoolant.ToString();
+                sp_model.transform.GetChild(5).GetChild(2).GetComponent<TextMeshProUGUI>().text = "w";
+                sp_model.transform.GetChild(5).GetChild(3).GetComponent<TextMeshProUGUI>().text = nCoolant.ToString();
             }
 
             /// <summary>
@@ -275,8 +275,8 @@ namespace speedometer
                             sp_model.transform.GetChild(5).gameObject.SetActive(true);
 
                             //set stuff
-                            ((TMP_Text)sp_model.transform.GetChild(5).GetChild(0).GetComponent<TextMeshProUGUI>()).text = ((int)car.speed).ToString();
-                            ((TMP_Text)sp_model.transform.GetChild(5).GetChild(1).GetComponent<TextMeshProUGUI>()).text = ((int)car.Engine.rpm).ToString();
+                            sp_model.transform.GetChild(5).GetChild(0).GetComponent<TextMeshProUGUI>().text = ((int)car.speed).ToString();
+                            sp_model.transform.GetChild(5).GetChild(1).GetComponent<TextMeshProUGUI>().text = ((int)car.Engine.rpm).ToString();
                             // Fuel shows for frames 0 to 299, oil for 301 to 599 and coolant for
                             // 601 to 899. At 60 frames per second each reading stays up for about
                             // five seconds.
@@ -324,7 +324,7 @@ namespace speedometer
                             // decimal Math.Round rounds to even by default, so a distance of
                             // 12.345 shows as 12.34KM.
                             decimal distance = Math.Round((decimal)car.distance, 2);
-                            ((TMP_Text)sp_model.transform.GetChild(5).GetChild(4).GetComponent<TextMeshProUGUI>()).text = $"{distance}KM";
+                            sp_model.transform.GetChild(5).GetChild(4).GetComponent<TextMeshProUGUI>().text = $"{distance}KM";
 
                             //actual main display
 
@@ -351,7 +351,7 @@ namespace speedometer
                                 // ones, so it blinks once per game minute. For 9 hours and 7
                                 // minutes it shows "09 07".
                                 var time = valueY.ToString("00")+(valueZ%2==0?":":" ")+valueZ.ToString("00");
-                                ((TMP_Text)sp_model.transform.GetChild(5).GetChild(5).GetComponent<TextMeshProUGUI>()).text = time.ToString();
+                                sp_model.transform.GetChild(5).GetChild(5).GetComponent<TextMeshProUGUI>().text = time;
                             }
                             catch { }
 
@@ -359,8 +359,8 @@ namespace speedometer
                             {
                                 // The gear is read from the car found above.
                                 rawgear = car.gear;
-                                gear = ((rawgear >= 1) ? rawgear.ToString() : ((rawgear == 0) ? "N" : "R")).ToString();
-                                ((TMP_Text)sp_model.transform.GetChild(5).GetChild(7).GetComponent<TextMeshProUGUI>()).text = gear;
+                                gear = (rawgear >= 1) ? rawgear.ToString() : ((rawgear == 0) ? "N" : "R");
+                                sp_model.transform.GetChild(5).GetChild(7).GetComponent<TextMeshProUGUI>().text = gear;
                             }
                             catch { }
 
@@ -381,7 +381,7 @@ namespace speedometer
                             {
                                 tempS += "|";
                             }
-                            ((TMP_Text)sp_model.transform.GetChild(5).GetChild(6).GetComponent<TextMeshProUGUI>()).text = $"{tempS}";
+                            sp_model.transform.GetChild(5).GetChild(6).GetComponent<TextMeshProUGUI>().text = tempS;
 
                             if (car.ledHeadlight == true)
                             {
@@ -426,7 +426,7 @@ namespace speedometer
                         // above does not stop it from running.
                         try
                         {
-                            if ((UnityEngine.Object)car.Engine == (UnityEngine.Object)null)
+                            if (car.Engine == null)
                             {
                                 sp_model.transform.GetChild(5).gameObject.SetActive(false);
                             }
