@@ -140,7 +140,6 @@ namespace speedometer
                     // the world seed is 0. The same radio in the same world therefore always gets
                     // the same outcome.
                     System.Random rnd = new System.Random(tScript.idInSave * (mainscript.M.seed != 0 ? mainscript.M.seed : tScript.idInSave));
-                    System.Random rnd2 = new System.Random(tScript.idInSave * (mainscript.M.seed != 0 ? mainscript.M.seed : tScript.idInSave + 2008));
                     foreach (MeshRenderer m in itemdatabase.d.gradio01.transform.GetChild(6).GetChild(3).GetComponents<MeshRenderer>())
                     {
                         if (m.material.name.Contains("metal"))
@@ -159,7 +158,6 @@ namespace speedometer
                     //change the object
                     sp_model = Instantiate<GameObject>(sp_prefab);
                     Transform sp_model_t = sp_model.gameObject.transform;
-                    GameObject sp = this.gameObject;
 
                     //set parent
                     sp_model_t.SetParent(this.transform, false);
@@ -236,7 +234,6 @@ namespace speedometer
 
                 //def
                 Transform sp_model_t = sp_model.gameObject.transform;
-                GameObject sp = this.gameObject;
                 var layerS = sp_model_t.GetChild(0).gameObject.GetComponent<layerScript>();
                 // Hands the radio's pickupable to the layerScript on model child 0 again on every
                 // frame.
@@ -339,7 +336,6 @@ namespace speedometer
                                 var valueX = Mathf.InverseLerp(0, mainscript.M.napszak.dt + mainscript.M.napszak.nt, mainscript.M.napszak.t) * 24;
                                 var valueY = Mathf.FloorToInt(valueX);
                                 var valueZ = Mathf.FloorToInt((valueX % 1f) * 60f);
-                                var timeText = Mathf.FloorToInt(valueX);
 
                                 // When the current culture's short time pattern contains "h",
                                 // a 12-hour clock, hours above 12 have 12 taken off.
