@@ -333,20 +333,20 @@ namespace speedometer
                                 // Turns the position of napszak.t within day plus night length
                                 // into hours. Three quarters of the way through gives 18.0, which
                                 // is 18 hours and 0 minutes.
-                                var valueX = Mathf.InverseLerp(0, mainscript.M.napszak.dt + mainscript.M.napszak.nt, mainscript.M.napszak.t) * 24;
-                                var valueY = Mathf.FloorToInt(valueX);
-                                var valueZ = Mathf.FloorToInt((valueX % 1f) * 60f);
+                                var hours = Mathf.InverseLerp(0, mainscript.M.napszak.dt + mainscript.M.napszak.nt, mainscript.M.napszak.t) * 24;
+                                var hour = Mathf.FloorToInt(hours);
+                                var minute = Mathf.FloorToInt((hours % 1f) * 60f);
 
                                 // When the current culture's short time pattern contains "h",
                                 // a 12-hour clock, hours above 12 have 12 taken off.
-                                if (CultureInfo.CurrentCulture.DateTimeFormat.ShortTimePattern.Contains("h") && valueY > 12)
+                                if (CultureInfo.CurrentCulture.DateTimeFormat.ShortTimePattern.Contains("h") && hour > 12)
                                 {
-                                    valueY -= 12;
+                                    hour -= 12;
                                 }
                                 // The separator is a colon on even minutes and a space on odd
                                 // ones, so it blinks once per game minute. For 9 hours and 7
                                 // minutes it shows "09 07".
-                                var time = valueY.ToString("00")+(valueZ%2==0?":":" ")+valueZ.ToString("00");
+                                var time = hour.ToString("00")+(minute%2==0?":":" ")+minute.ToString("00");
                                 sp_model.transform.GetChild(5).GetChild(5).GetComponent<TextMeshProUGUI>().text = time;
                             }
                             catch { }
